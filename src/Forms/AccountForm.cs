@@ -55,8 +55,8 @@ namespace SmartOtp.Forms
         {
             AccountForm form = new AccountForm(accouont);
             form.ShowDialog();
-            // The result is read after ShowDialog returns. The event handlers have already
-            // disposed the form by then, but the field stays readable.
+            // The result is read after ShowDialog returns. The event handlers have closed the
+            // form by then, and it is disposed here.
             bool result = form.returnResult;
             form.Dispose();
             return result;
@@ -82,9 +82,9 @@ namespace SmartOtp.Forms
 
         private void button_cancel_Click(object sender, EventArgs e)
         {
-            // Disposing the form closes the modal dialog, and ShowChildForm then returns false.
+            // Closing the form ends the modal dialog, and ShowChildForm then returns false.
             this.returnResult = false;
-            this.Dispose();
+            this.Close();
         }
         private void AccountForm_Load(object sender, EventArgs e)
         {
@@ -245,10 +245,10 @@ namespace SmartOtp.Forms
                 {
                     accountSave.UpdateAccount(argumentValues);
                 }
-                // Set before disposing so that ShowChildForm, which reads the field after
+                // Set before closing so that ShowChildForm, which reads the field after
                 // ShowDialog returns, reports true only after a successful save.
                 returnResult = true;
-                this.Dispose();
+                this.Close();
             }
             catch (Exception ex)
             {

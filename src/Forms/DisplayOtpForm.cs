@@ -165,12 +165,12 @@ namespace SmartOtp.Forms
 		}
 
 		/// <summary>
-		/// Disposing the form closes it and ends the ShowDialog call in ShowChildForm.
+		/// Closing the form ends the ShowDialog call in ShowChildForm, which then disposes it.
 		/// </summary>
 		private void button_cancel_Click(object sender, EventArgs e)
 		{
 			// クローズ処理
-			base.Dispose();
+			this.Close();
 		}
 
 		private void button_copy_Click(object sender, EventArgs e)

@@ -21,34 +21,36 @@ namespace SmartOtp
         public int ReadConfig()
         {
             XMLUtils xmlUtils = new XMLUtils();
-            string dir = AppDomain.CurrentDomain.BaseDirectory;
-            try
+            if (!Read(xmlUtils.ReadCustomMsg, Const.XML_CUST_MSG_FILE, Const.XML_CUST_MSG_COUNT, out msg))
             {
-                msg = xmlUtils.ReadCustomMsg(Path.Combine(dir, Const.XML_CUST_MSG_FILE));
-                if (msg.Count < Const.XML_CUST_MSG_COUNT)
-                {
-                    throw new Exception("Too few messages. Count[" + msg.Count + "]");
-                }
-            }
-            catch (Exception e)
-            {
-                logger.Fatal("ReadCustomMsg() failed.", e);
                 return Const.XML_READ_NG_MSG;
             }
-            try
+            if (!Read(xmlUtils.ReadCustomEnv, Const.XML_CUST_ENV_FILE, Const.XML_CUST_ENV_COUNT, out env))
             {
-                env = xmlUtils.ReadCustomEnv(Path.Combine(dir, Const.XML_CUST_ENV_FILE));
-                if (env.Count < Const.XML_CUST_ENV_COUNT)
-                {
-                    throw new Exception("Too few settings. Count[" + env.Count + "]");
-                }
-            }
-            catch (Exception e)
-            {
-                logger.Fatal("ReadCustomEnv() failed.", e);
                 return Const.XML_READ_NG_ENV;
             }
             return Const.XML_READ_OK;
+        }
+
+        // プログラムのフォルダにあるファイルを読み込む。読めないか件数が足りない場合はfalse
+        private static bool Read(Func<string, Dictionary<string, string>> reader, string fileName, int count,
+            out Dictionary<string, string> values)
+        {
+            values = new Dictionary<string, string>();
+            try
+            {
+                values = reader(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, fileName));
+                if (values.Count >= count)
+                {
+                    return true;
+                }
+                logger.Fatal("Too few entries in " + fileName + ". Count[" + values.Count + "]");
+            }
+            catch (Exception e)
+            {
+                logger.Fatal("Reading " + fileName + " failed.", e);
+            }
+            return false;
         }
 
         // 文言を取得。読み込めていない場合はシステムエラー文言

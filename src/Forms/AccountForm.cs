@@ -113,11 +113,11 @@ namespace SmartOtp.Forms
                     // 60-second option.
                     if (conf.EnvCustomIntervalInit == 30)
                     {
-                        this.radio_interval_30.Select();
+                        this.radio_interval_30.Checked = true;
                     }
                     else
                     {
-                        this.radio_interval_60.Select();
+                        this.radio_interval_60.Checked = true;
                     }
                 }
                 else
@@ -133,11 +133,11 @@ namespace SmartOtp.Forms
                     // user changes it.
                     if (argumentValues.Interval == 30)
                     {
-                        this.radio_interval_30.Select();
+                        this.radio_interval_30.Checked = true;
                     }
                     else
                     {
-                        this.radio_interval_60.Select();
+                        this.radio_interval_60.Checked = true;
                     }
                 }
 

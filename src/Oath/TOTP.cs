@@ -101,12 +101,11 @@ namespace SmartOtp.Oath
 
         private static long GetUnixTimestamp()
         {
-            // Math.Round rounds to the nearest second instead of truncating, so the last half
-            // second before a step boundary already counts as the next step.
+            // Math.Floor truncates to the whole second, so a step changes only at its boundary.
             return Convert.ToInt64(
                     // 協定世界時から見たエポック（1970年 01月01日 0時0分0秒）から
                     // 現在までの経過時間（秒数）を丸めた値。
-                    Math.Round(
+                    Math.Floor(
                         ( DateTime.UtcNow
                           -
                           new System.DateTime(1970, 1, 1, 0, 0, 0, System.DateTimeKind.Utc)

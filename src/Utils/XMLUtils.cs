@@ -44,10 +44,11 @@ namespace SmartOtp.Utils
                 XmlSerializer xs =
                     new XmlSerializer(typeof(Account[]), new XmlRootAttribute("Accounts"));
                 // UTF-8 without a BOM, the same encoding WrightAccounts writes with.
-                StreamReader reader = new StreamReader(filepath, new System.Text.UTF8Encoding(false));
-                Account[] accounts =
-                    (Account[])xs.Deserialize(reader);
-                reader.Close();
+                Account[] accounts;
+                using (StreamReader reader = new StreamReader(filepath, new System.Text.UTF8Encoding(false)))
+                {
+                    accounts = (Account[])xs.Deserialize(reader);
+                }
 
                 // チェック結果格納用アカウントリスト。
                 AccountList accountsChecked = new AccountList();
@@ -132,44 +133,49 @@ namespace SmartOtp.Utils
             settings.IgnoreWhitespace = true;
             // Exceptions from opening or parsing the file are not caught here and reach the
             // caller.
-            XmlReader xr = XmlReader.Create(file,settings);
-
-            while (xr.Read())
+            using (XmlReader xr = XmlReader.Create(file,settings))
             {
-                // xml読み、ノード値を順次取得しDictionary<KEY,VALUE>で格納.
-                //  <name>XXX</name>
-                
-                // 開始タグ読込時のみ<name></name>内の値取得.
-                if ( xr.NodeType == XmlNodeType.Element )
-                {
-                    // 親ノード名取得.
-                    name = xr.Name;
-                    
-                    // The root is matched ignoring case. Every other element, at any depth,
-                    // becomes a key, and the node read right after it is taken as its text.
-                    if (name.Equals(Const.XML_CUST_ENV_ROOT, 
-                        StringComparison.CurrentCultureIgnoreCase))
-                    {
-                        // 親ノード<SmartOTPEnvParam></SmartOTPEnvParam>
-                        // を読み飛ばす。
-                        continue;
-                    }
-                    else
-                    {
-                        // 親ノードを読み飛ばし以下に格納数の値が格納される。
-                        // <check_interval_time_adjust_mode>XXX</check_interval_time_adjust_mode>
 
-                        // READ専用のメソッドを使用しているため、
-                        // 1度目の読み込みは開始タグ "<XXX>"  <= タグ"XXX"を格納
-                        // 2度目の読み込みは 値               <= 値"XXX"を格納
-                        xr.Read();
+                while (xr.Read())
+                {
+                    // xml読み、ノード値を順次取得しDictionary<KEY,VALUE>で格納.
+                    //  <name>XXX</name>
+                
+                    // 開始タグ読込時のみ<name></name>内の値取得.
+                    if ( xr.NodeType == XmlNodeType.Element )
+                    {
+                        // 親ノード名取得.
+                        name = xr.Name;
+                    
+                        // The root is matched ignoring case. Every other element, at any depth,
+                        // becomes a key, and the node read right after it is taken as its text. A
+                        // self-closing element has no text node, so its value is empty.
+                        if (name.Equals(Const.XML_CUST_ENV_ROOT, 
+                            StringComparison.CurrentCultureIgnoreCase))
+                        {
+                            // 親ノード<SmartOTPEnvParam></SmartOTPEnvParam>
+                            // を読み飛ばす。
+                            continue;
+                        }
+                        else
+                        {
+                            // 親ノードを読み飛ばし以下に格納数の値が格納される。
+                            // <check_interval_time_adjust_mode>XXX</check_interval_time_adjust_mode>
+
+                            // READ専用のメソッドを使用しているため、
+                            // 1度目の読み込みは開始タグ "<XXX>"  <= タグ"XXX"を格納
+                            // 2度目の読み込みは 値               <= 値"XXX"を格納
+                            if (!xr.IsEmptyElement)
+                            {
+                                xr.Read();
+                            }
                         
-                        // 格納用ディクショナリに格納
-                        keyValDict.Add(name.ToUpper(), xr.Value); 
+                            // 格納用ディクショナリに格納
+                            keyValDict.Add(name.ToUpper(), xr.Value); 
+                        }
                     }
                 }
             }
-            xr.Close();
 
             return keyValDict;
         }
@@ -187,44 +193,48 @@ namespace SmartOtp.Utils
             settings.ConformanceLevel = ConformanceLevel.Document;
             settings.IgnoreComments = true;
             settings.IgnoreWhitespace = true;
-            XmlReader xr = XmlReader.Create(file, settings);
+            using (XmlReader xr = XmlReader.Create(file, settings))
+            {
 
             
-            while (xr.Read())
-            {
-                // xml読み、ノード値を順次取得しDictionary<KEY,VALUE>で格納.
-                // <resources>
-                //  <string name="XXX">value</string>
-
-                // 属性を持つ要素を読込時のみ<string></string>タグ内の値を取得.
-                if (xr.NodeType == XmlNodeType.Element && xr.HasAttributes)
+                while (xr.Read())
                 {
-                    // 先頭の属性の名前と値を取得
-                    xr.MoveToAttribute(0);
-                    // Only the first attribute is looked at, and its name is lowercased before
-                    // comparing with "name".
-                    name = xr.Name.ToLower();
-                    // The key is the attribute value uppercased, so lookups must use uppercase
-                    // keys.
-                    keyNo = xr.Value.ToUpper();
-               
-                    // 属性を持つ要素に移動.
-                    xr.MoveToElement();
-                    // 要素内のテキストを読込む.
-                    xr.Read();  // XmlNodeType.Text
+                    // xml読み、ノード値を順次取得しDictionary<KEY,VALUE>で格納.
+                    // <resources>
+                    //  <string name="XXX">value</string>
 
-                    // 改行文字へ置換
-                    val = xr.Value.Replace("\\r\\n", Environment.NewLine);
-                    
-                    // name属性の場合のみ格納する.
-                    if (name.CompareTo("name") == 0)
+                    // 属性を持つ要素を読込時のみ<string></string>タグ内の値を取得.
+                    if (xr.NodeType == XmlNodeType.Element && xr.HasAttributes)
                     {
-                        // A repeated name value makes Dictionary.Add throw ArgumentException.
-                        keyValDict.Add(keyNo, val);
-                    }
-               }
+                        // 先頭の属性の名前と値を取得
+                        xr.MoveToAttribute(0);
+                        // Only the first attribute is looked at, and its name is lowercased before
+                        // comparing with "name".
+                        name = xr.Name.ToLower();
+                        // The key is the attribute value uppercased, so lookups must use uppercase
+                        // keys.
+                        keyNo = xr.Value.ToUpper();
+               
+                        // 属性を持つ要素に移動.
+                        xr.MoveToElement();
+                        // 要素内のテキストを読込む.
+                        if (!xr.IsEmptyElement)
+                        {
+                            xr.Read();  // XmlNodeType.Text
+                        }
+
+                        // 改行文字へ置換
+                        val = xr.Value.Replace("\\r\\n", Environment.NewLine);
+                    
+                        // name属性の場合のみ格納する.
+                        if (name.CompareTo("name") == 0)
+                        {
+                            // A repeated name value makes Dictionary.Add throw ArgumentException.
+                            keyValDict.Add(keyNo, val);
+                        }
+                   }
+                }
             }
-            xr.Close();
  
             return keyValDict;
         }

@@ -32,7 +32,7 @@ namespace SmartOtp
             }
             catch (Exception)
             {
-                MessageBox.Show("System Error.", "", MessageBoxButtons.OK);
+                MessageBox.Show(Const.MSG_SYSTEM_ERROR, "", MessageBoxButtons.OK);
                 Environment.Exit(1);
             }
 
@@ -40,9 +40,9 @@ namespace SmartOtp
             int ret = conf.ReadConfig();
             // 0 means success. 1 selects the config-read message, and any other value selects the
             // custom-file message.
-            if (ret != 0)
+            if (ret != Const.XML_READ_OK)
             {
-                if (ret == 1)
+                if (ret == Const.XML_READ_NG_ENV)
                 {
                     MessageBox.Show(conf.DlgTopMsgErrReadConfig, conf.DlgCommonMsgTitle, MessageBoxButtons.OK);
                 }

@@ -103,7 +103,7 @@ namespace SmartOtp.Forms
                 if (String.IsNullOrEmpty(argumentValues.AccountName))
                 {
                     //引数が空の場合は登録
-                    mode = 0;
+                    mode = Const.ACCOUT_MODE_INSERT;
                     this.txt_displayName.Text = "";
                     this.txt_uid.Text = "";
                     this.txt_url.Text = conf.EnvCustomUrlInit;
@@ -111,7 +111,7 @@ namespace SmartOtp.Forms
                     button_update.Text = conf.WindowAccountBtnRegister;
                     // Any configured initial interval other than 30, such as 45, selects the
                     // 60-second option.
-                    if (conf.EnvCustomIntervalInit == 30)
+                    if (conf.EnvCustomIntervalInit == Const.INTERVAL_30)
                     {
                         this.radio_interval_30.Checked = true;
                     }
@@ -123,7 +123,7 @@ namespace SmartOtp.Forms
                 else
                 {
                     //引数が空でない場合は更新
-                    mode = 1;
+                    mode = Const.ACCOUT_MODE_UPDATE;
                     this.txt_displayName.Text = argumentValues.AccountName;
                     this.txt_uid.Text = argumentValues.GetUserID();
                     this.txt_url.Text = argumentValues.LoginUrl;
@@ -131,7 +131,7 @@ namespace SmartOtp.Forms
                     button_update.Text = conf.WindowAccountBtnUpdate;
                     // A stored interval other than 30 shows as 60 and is saved as 60 unless the
                     // user changes it.
-                    if (argumentValues.Interval == 30)
+                    if (argumentValues.Interval == Const.INTERVAL_30)
                     {
                         this.radio_interval_30.Checked = true;
                     }
@@ -185,18 +185,18 @@ namespace SmartOtp.Forms
                 // checked, saves 60.
                 if (this.radio_interval_30.Checked)
                 {
-                    interval = 30;
+                    interval = Const.INTERVAL_30;
                 }
                 else
                 {
-                    interval = 60;
+                    interval = Const.INTERVAL_60;
                 }
                 //入力データ整形
                 AccountInputData accountInput = new AccountInputData();
                 accountInput.Name = name;
                 accountInput.Uid = uid;
                 accountInput.Url = url;
-                if (mode == 0)
+                if (mode == Const.ACCOUT_MODE_INSERT)
                 {
                     accountInput.Seed = seed;
                 }
@@ -229,7 +229,7 @@ namespace SmartOtp.Forms
                 int errCode = AccountInputDataValidator.InputDataCheck(accountInput);
                 // Zero means valid. On any other code the dialog stays open with the user's input
                 // intact.
-                if (errCode != 0)
+                if (errCode != Const.ACCOUNT_OK)
                 {
                     showErrDialog(errCode);
                     return;
@@ -237,7 +237,7 @@ namespace SmartOtp.Forms
                 AccountSave accountSave = new AccountSave(accountInput);
 
                 //保存
-                if (mode == 0)
+                if (mode == Const.ACCOUT_MODE_INSERT)
                 {
                     accountSave.AddAccount();
                 }
@@ -270,27 +270,27 @@ namespace SmartOtp.Forms
             string errMessage;
             switch (errCode)
             {
-                case 1:
+                case Const.ACCOUNT_NAME_EMPTY:
                     {
                         errMessage = conf.DlgAccountMsgNoDisplayName;
                         break;
                     }
-                case 4:
+                case Const.UID_VALUE_INCORRECT:
                     {
                         errMessage = conf.DlgAccountMsgInvaildUid;
                         break;
                     }
-                case 5:
+                case Const.URL_VALUE_INCORRECT:
                     {
                         errMessage = conf.DlgAccountMsgInvalidUrl;
                         break;
                     }
-                case 2:
+                case Const.SEED_VALUE_EMPTY:
                     {
                         errMessage = conf.DlgAccountMsgNoSeed;
                         break;
                     }
-                case 3:
+                case Const.SEED_VALUE_INCORRECT:
                     {
                         errMessage = conf.DlgAccountMsgInvalidSeed;
                         break;

@@ -118,7 +118,7 @@ namespace SmartOtp.Forms
 				// The clipboard holds the "{SmartOTP}" prefix, then the OTP, then the user ID,
 				// with no separators. It is written before the browser starts, so it is already
 				// filled when the login page opens.
-				Clipboard.SetText("{SmartOTP}" + seed.CalcOtp(selectedAccount.Interval) + selectedAccount.GetUserID());
+				Clipboard.SetText(Const.CLIPBORAD_HEADER + seed.CalcOtp(selectedAccount.Interval) + selectedAccount.GetUserID());
 				System.Diagnostics.Process.Start(selectedAccount.LoginUrl);
 			}
 			catch (Exception ex)
@@ -225,7 +225,7 @@ namespace SmartOtp.Forms
 			this.button_otp.Enabled = false;
 			// Sorted is true on this ListBox, so it reorders the names whatever order
 			// GetSortedList returns.
-			foreach (Account item in allAccounts.GetSortedList(0))
+			foreach (Account item in allAccounts.GetSortedList(Const.SORT_NAME))
 			{
 				this.list_displayNames.Items.Add(item.AccountName);
 			}

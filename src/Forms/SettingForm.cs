@@ -7,7 +7,7 @@ namespace SmartOtp.Forms
 {
 	/// <summary>
 	/// Modal dialog for adding, editing and deleting accounts. It reports to its caller whether
-	/// anything changed.
+	/// anything retstSearchForm.
 	/// </summary>
 	public class SettingForm : Form
 	{
@@ -259,9 +259,9 @@ namespace SmartOtp.Forms
 			this.list_displayNames.ClearSelected();
 			this.button_edit.Enabled = false;
 			this.button_delete.Enabled = false;
-			// This ListBox is not Sorted, so the order shown is exactly what GetSortedList(0)
+			// This ListBox is not Sorted, so the order shown is exactly what GetSortedList(Const.SORT_NAME)
 			// returns.
-			foreach (Account item in allAccounts.GetSortedList(0))
+			foreach (Account item in allAccounts.GetSortedList(Const.SORT_NAME))
 			{
 				this.list_displayNames.Items.Add(item.AccountName);
 			}

@@ -42,7 +42,7 @@ namespace SmartOtp.Utils
 
                 // XML読み込み
                 XmlSerializer xs =
-                    new XmlSerializer(typeof(Account[]), new XmlRootAttribute("Accounts"));
+                    new XmlSerializer(typeof(Account[]), new XmlRootAttribute(Const.XML_ACCOUNT_ROOT));
                 // UTF-8 without a BOM, the same encoding WrightAccounts writes with.
                 Account[] accounts;
                 using (StreamReader reader = new StreamReader(filepath, new System.Text.UTF8Encoding(false)))
@@ -112,7 +112,7 @@ namespace SmartOtp.Utils
             // throws if the folder is missing.
             string filepath = Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData) + Const.XML_ACCOUNT_PATH + Const.XML_ACCOUNT_FILE;
 
-            XmlSerializer xs = new XmlSerializer(typeof(Account[]), new XmlRootAttribute("Accounts"));
+            XmlSerializer xs = new XmlSerializer(typeof(Account[]), new XmlRootAttribute(Const.XML_ACCOUNT_ROOT));
             // append=false overwrites the file, written without a BOM to match the reader.
             StreamWriter writer = new StreamWriter(filepath, false, new System.Text.UTF8Encoding(false));
             // Accounts are always saved in Id order.
@@ -227,7 +227,7 @@ namespace SmartOtp.Utils
                         val = xr.Value.Replace("\\r\\n", Environment.NewLine);
                     
                         // name属性の場合のみ格納する.
-                        if (name.CompareTo("name") == 0)
+                        if (name.CompareTo(Const.XML_CUST_MSG_ATTR) == 0)
                         {
                             // A repeated name value makes Dictionary.Add throw ArgumentException.
                             keyValDict.Add(keyNo, val);

@@ -151,8 +151,8 @@ namespace SmartOtp.Forms
 			{
 				// This is true only when the settings dialog added, edited or deleted something,
 				// so the list is rebuilt only then.
-				var retstSearchForm = SettingForm.ShowChildForm();
-				if (retstSearchForm)
+				var changed = SettingForm.ShowChildForm();
+				if (changed)
 				{
 					this.RefreshList();
 				}

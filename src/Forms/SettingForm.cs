@@ -7,7 +7,7 @@ namespace SmartOtp.Forms
 {
 	/// <summary>
 	/// Modal dialog for adding, editing and deleting accounts. It reports to its caller whether
-	/// anything retstSearchForm.
+	/// anything changed.
 	/// </summary>
 	public class SettingForm : Form
 	{
@@ -147,8 +147,8 @@ namespace SmartOtp.Forms
 			try
 			{
 				// A fresh Account is passed for adding. A true result means it was saved.
-				var retstSearchForm = AccountForm.ShowChildForm(new Account());
-				if (retstSearchForm)
+				var changed = AccountForm.ShowChildForm(new Account());
+				if (changed)
 				{
 					this.returnResult = true;
 					this.RefreshList();
@@ -167,8 +167,8 @@ namespace SmartOtp.Forms
 			try
 			{
 				// Only reachable after a selection, because RefreshList disables this button.
-				var retstSearchForm = AccountForm.ShowChildForm(selectedAccount);
-				if (retstSearchForm)
+				var changed = AccountForm.ShowChildForm(selectedAccount);
+				if (changed)
 				{
 					this.returnResult = true;
 					this.RefreshList();

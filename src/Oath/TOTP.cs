@@ -44,7 +44,7 @@ namespace SmartOtp.Oath
 
 
             // counterと呼ぶがつまりは時刻を丸めた回数/ステップ数
-            long interval = Convert.ToInt64((GetUnixTimestamp() + timeDrift) / step);
+            long interval = (GetUnixTimestamp() + timeDrift) / step;
 
             // 8byteのビッグエンディアンに変換する。
             byte[] msg =

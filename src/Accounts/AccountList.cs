@@ -85,8 +85,8 @@ namespace SmartOtp.Accounts
         public Account Get(String name)
         {
             // TryGetValue sets the out value to null when the name is missing, so null is
-            // returned, not the new Account.
-            Account account = new Account();
+            // returned.
+            Account account;
             map.TryGetValue(name, out account);
             return account;
         }

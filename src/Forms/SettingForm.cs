@@ -259,8 +259,8 @@ namespace SmartOtp.Forms
 			this.list_displayNames.ClearSelected();
 			this.button_edit.Enabled = false;
 			this.button_delete.Enabled = false;
-			// This ListBox is not Sorted, so the order shown is exactly what GetSortedList(Const.SORT_NAME)
-			// returns.
+			// This ListBox is not Sorted, so the order shown is exactly what
+			// GetSortedList(Const.SORT_NAME) returns.
 			foreach (Account item in allAccounts.GetSortedList(Const.SORT_NAME))
 			{
 				this.list_displayNames.Items.Add(item.AccountName);
